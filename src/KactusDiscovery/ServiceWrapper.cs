@@ -12,7 +12,7 @@ namespace KactusDiscovery
 
         public ServiceWrapper(string pStHost, string pStPuerto)
         {
-            g_factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), "net.tcp://" + pStHost + ":" + pStPuerto + "/KNmTaralWCF");
+            g_factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), "net.tcp://" + pStHost + ":" + pStPuerto + "/KNmTaralWCF");
             TiposConocidos.Aplicar(g_factory.Endpoint);
         }
 

@@ -194,7 +194,7 @@ namespace KNmTaralServer
         public static ServiceHost Hospedar(string pStPuerto)
         {
             ServiceHost host = new ServiceHost(typeof(KNmTaralWCF));
-            ServiceEndpoint endpoint = host.AddServiceEndpoint(typeof(IKNmTaralWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + pStPuerto + "/KNmTaralWCF");
+            ServiceEndpoint endpoint = host.AddServiceEndpoint(typeof(IKNmTaralWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + pStPuerto + "/KNmTaralWCF");
             TiposConocidos.Aplicar(endpoint);
             host.Open();
             return host;

@@ -1,7 +1,11 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
+using KactusDiscovery;
 using KNmTaralBD;
+using KNmTaralBD.ServiceReference;
 using KNmTaralServer;
 using Xunit;
 
@@ -16,6 +20,22 @@ namespace KNmTaralBD.Tests
         public void Dispose()
         {
             Host.Close();
+        }
+    }
+
+    // The stand-in, slower than the client waits in AS_ApplyUpdates and EjecutarSQL: it still does the call.
+    public class ServidorLento : KNmTaralWCF, IKNmTaralWCF
+    {
+        public new object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+        {
+            Thread.Sleep(1000);
+            return base.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+        }
+
+        public new int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
+        {
+            Thread.Sleep(1000);
+            return base.EjecutarSQL(pDataIN, out pDataOUT, out pStError);
         }
     }
 
@@ -189,12 +209,13 @@ namespace KNmTaralBD.Tests
         }
 
         [Fact]
-        public void ServidorReiniciado_AS_GetRecordsReingresaYAS_GetProviderNamesAvisa()
+        public void ServidorReiniciado_AS_GetRecordsReingresaYAS_GetProviderNamesYProgramLoginAvisan()
         {
             ServiceHost host = Programa.Hospedar("48732");
-            KNmTaral lector = Conectar("48732"), otro = Conectar("48732");
+            KNmTaral lector = Conectar("48732"), otro = Conectar("48732"), ingreso = Conectar("48732");
             int errores, registros;
-            object datosDueno = null, parametros = DBNull.Value;
+            object datosDueno = null, parametros = DBNull.Value, datosSalida;
+            string error;
             lector.AS_ApplyUpdates("pvReinicio", new object[] { new object[] { 1 } }, 0, out errores, ref datosDueno);
             host.Close();
             host = Programa.Hospedar("48732");
@@ -202,10 +223,36 @@ namespace KNmTaralBD.Tests
             {
                 Assert.Equal(new object[] { new object[] { 1 } }, lector.AS_GetRecords("pvReinicio", -1, out registros, 0, null, ref parametros, ref datosDueno));
                 Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => otro.AS_GetProviderNames()).Message);
+                Assert.Equal(1, ingreso.ProgramLogin(new object[] { "ana", "clave" }, out datosSalida, out error));
             }
             finally
             {
                 lector.Dispose();
+                host.Close();
+            }
+        }
+
+        [Fact]
+        public void ServidorLento_AS_ApplyUpdatesYEjecutarSQLNoSeReenvian()
+        {
+            ServiceHost host = new ServiceHost(typeof(ServidorLento));
+            TiposConocidos.Aplicar(host.AddServiceEndpoint(typeof(IKNmTaralWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:48733/KNmTaralWCF"));
+            host.Open();
+            KNmTaral servidor = Conectar("48733");
+            FieldInfo canal = typeof(KNmTaral).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
+            int errores;
+            object datosDueno = null, datosSalida;
+            string error;
+            try
+            {
+                ((IContextChannel)canal.GetValue(servidor)).OperationTimeout = TimeSpan.FromMilliseconds(300);
+                Assert.Throws<COMException>(() => servidor.AS_ApplyUpdates("pvLento", new object[] { new object[] { 1 } }, 0, out errores, ref datosDueno));
+                ((IContextChannel)canal.GetValue(servidor)).OperationTimeout = TimeSpan.FromMilliseconds(300);
+                Assert.Throws<COMException>(() => servidor.EjecutarSQL(new object[] { "INSERT INTO t VALUES (1)" }, out datosSalida, out error));
+            }
+            finally
+            {
+                servidor.Dispose();
                 host.Close();
             }
         }

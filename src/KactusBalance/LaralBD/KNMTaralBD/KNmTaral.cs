@@ -100,18 +100,10 @@ namespace KNmTaralBD
                     return Data;
                 }
 			}
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-                Data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref  OwnerData);
-                if (Data == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return Data;
-                }
+                throw new COMException(e.GetType().FullName + Message);
             }
 			catch (Exception ex)
 			{
@@ -338,13 +330,13 @@ namespace KNmTaralBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -543,13 +535,10 @@ namespace KNmTaralBD
                 return intRespuesta;
                
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-                obj = (Object[])pDataIN;
-                intRespuesta = com.EjecutarSQL(obj, out objOUT, out pStError);
-                pDataOUT = objOUT;
-                return intRespuesta;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
