@@ -13,7 +13,7 @@ namespace KNmTaralBD
     public interface IKNmTaral
     { 
          
-         void Set_Appserver(string valueA, string valueB);
+         void Set_Appserver(string pStHost, string pStPuerto);
 
 
          int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
@@ -48,15 +48,15 @@ namespace KNmTaralBD
         private Object g_data_in;
         private Object g_data_out;
         private string g_Txterror;
-        private String g_valueA;
-        private String g_valueB; 
+        private String g_StHost;
+        private String g_StPuerto; 
         public KNmTaral()
         {
        
         }
         private void InicializaServer()
         {          
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_StHost, g_StPuerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -301,11 +301,11 @@ namespace KNmTaralBD
             }
         }
 
-        public void  Set_Appserver(string valueA, string valueB)
+        public void  Set_Appserver(string pStHost, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<KNmTaralBD.ServiceReference.IKNmTaralWCF>(valueA, valueB).Channel;
+            g_StHost = pStHost;
+            g_StPuerto = pStPuerto;
+            com = new ServiceWrapper<KNmTaralBD.ServiceReference.IKNmTaralWCF>(pStHost, pStPuerto).Channel;
         }
 
         public int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError)
