@@ -1,8 +1,6 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using System.ServiceModel.Configuration;
 using KactusDiscovery;
 using KNmTaralBD.ServiceReference;
 
@@ -122,7 +120,7 @@ namespace KNmTaralBD
                 Params = "";
             }
             Object[] obj;
-            if( Params is Object[] && !(Params is DBNull) )
+            if( Params is Object[] )
             {
                 obj = (Object[])Params;
                      
@@ -313,12 +311,9 @@ namespace KNmTaralBD
             try
             {
                 g_data_in = p_data_in;
-                Object[] obj;
-
-                obj = (object[])p_data_in;
 
                 Object[] objOUT;
-                int intRespuesta = com.ProgramLogin(obj, out objOUT, out p_txtError);
+                int intRespuesta = com.ProgramLogin((object[])p_data_in, out objOUT, out p_txtError);
                 p_data_out = objOUT;
                 return intRespuesta;
             }
@@ -434,10 +429,9 @@ namespace KNmTaralBD
         {
             try
             {
-                Object[] obj = (Object[])pArrPrograma ;
                 Object[] objOUT;
 
-                com.BuscarPathProgramaArreglo(obj, pStParams, pStTipUsua, pStCodUsua, out objOUT);
+                com.BuscarPathProgramaArreglo((Object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out objOUT);
                 pDataOUT = objOUT;               
 
             }
@@ -463,8 +457,7 @@ namespace KNmTaralBD
         {
             try
             {
-                Object[] obj = (Object[])pDataIN;                
-                return com.GenerarRMT(obj);
+                return com.GenerarRMT((Object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -490,8 +483,7 @@ namespace KNmTaralBD
         {
             try
             {
-                Object[] obj = (Object[])pDataIN; 
-                com.AsignaEmpresa( obj );
+                com.AsignaEmpresa( (Object[])pDataIN );
             }
             catch (FaultException ex)
             {
@@ -513,12 +505,11 @@ namespace KNmTaralBD
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError )
         {
-            Object[] obj, objOUT;
+            Object[] objOUT;
             int intRespuesta;
             try
             {
-                obj = (Object[])pDataIN; 
-                intRespuesta = com.EjecutarSQL(obj , out objOUT , out pStError );
+                intRespuesta = com.EjecutarSQL((Object[])pDataIN , out objOUT , out pStError );
                 pDataOUT = objOUT;
                 return intRespuesta;
             }
@@ -529,8 +520,7 @@ namespace KNmTaralBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                obj = (Object[])pDataIN;
-                intRespuesta = com.EjecutarSQL(obj, out objOUT, out pStError);
+                intRespuesta = com.EjecutarSQL((Object[])pDataIN, out objOUT, out pStError);
                 pDataOUT = objOUT;
                 return intRespuesta;
                
